@@ -1,0 +1,7 @@
+namespace sekaibrowser
+{
+	public static class UpdateUri
+	{
+		public static string downloadurl = "";
+	}
+}
