@@ -896,7 +896,7 @@ namespace sekaibrowser
                                                                                     + " -i \"" + (Config.PubkeyPath) + "\""
                                                                                     + " -p " + UserDataHolder.Data.SSPORT
                                                                                     + " -F \"" + Config.SSHConfigPath + "\""
-                                                                                    + " > \"" + Config.AppSettingsPath + "log\\ssh.log\"\"";
+                                                                                    + " > \"" + Config.AppSettingsPath + "log\\ssh.log\" 2>&1\"";
 
                         _sshProc.StartInfo.UseShellExecute = true; /* must be true */
 
@@ -965,6 +965,7 @@ namespace sekaibrowser
             try
             {
                 UserDataHolder.LoadData();
+                Constants.LoadData();
                 _initializeSuccess = true;
                 CEngine ie = new CEngine();
                 _proxyOverride = ie.GetProxyOverride();
@@ -1756,6 +1757,7 @@ namespace sekaibrowser
         //with gray color
         void setPlaceholder(System.Windows.Controls.TextBox sender)
         {
+            isPlaceHolder = false;
             if (string.IsNullOrEmpty(sender.Text))
             {
                 sender.Text = _placeHolderText;
@@ -1798,6 +1800,7 @@ namespace sekaibrowser
         //with gray color
         void setPlaceholderPasswd(CustomTextBox sender)
         {
+            isPlaceHolderPasswd = false;
             if (string.IsNullOrEmpty(sender.Password))
             {
                 //マイナー問題対応だよん

@@ -2,6 +2,7 @@ namespace IWshRuntimeLibrary
 {
     [System.Runtime.InteropServices.ComImport()]
     [System.Runtime.InteropServices.Guid("F935DC21-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     public interface IWshShell
     {
@@ -15,6 +16,7 @@ namespace IWshRuntimeLibrary
     [System.Runtime.InteropServices.ComImport()]
     [System.Reflection.DefaultMember("FullName")]
     [System.Runtime.InteropServices.Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     public interface IWshShortcut
     {
