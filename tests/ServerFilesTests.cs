@@ -16,7 +16,8 @@ namespace sekaibrowser.Tests
             Assert.Equal(2, Regions.RegionsNode.Count);
             Assert.Equal("日本", Regions.RegionsNode[0].Attributes.GetNamedItem("name").Value);
             Assert.Equal(5, ServerList.SettingsNode.Count);
-            Assert.Equal("jp1.browser-provider.example", ServerList.SettingsNode[0].Attributes.GetNamedItem("host").Value);
+            Assert.Equal("localhost", ServerList.SettingsNode[0].Attributes.GetNamedItem("host").Value);
+            Assert.Equal("2222", ServerList.SettingsNode[0].Attributes.GetNamedItem("port").Value);
             Assert.Equal("1,2", ServerList.SettingsNode[4].Attributes.GetNamedItem("region").Value);
         }
 
