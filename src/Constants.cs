@@ -33,7 +33,12 @@ namespace sekaibrowser
 			{
 				return defaultval;
 			}
-			return _rootNode.SelectSingleNode("./const[@name='" + key + "']").Attributes.GetNamedItem("value").InnerText;
+			XmlNode node = _rootNode.SelectSingleNode("./const[@name='" + key + "']");
+			if (node == null || node.Attributes.GetNamedItem("value") == null)
+			{
+				return defaultval;
+			}
+			return node.Attributes.GetNamedItem("value").InnerText;
 		}
 
 		public static string update_url
@@ -50,7 +55,7 @@ namespace sekaibrowser
                 }
                 catch
                 {}
-                return "http://www.browser-provider.example/support/browser/app_update.xml";
+                return "https://www.browser-provider.example/support/browser/app_update.xml";
             }
 		}
 

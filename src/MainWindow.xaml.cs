@@ -163,6 +163,23 @@ namespace sekaibrowser
         }
 
         /// <summary>
+        /// 読み込みを終える．受信中に切断された時はログを書いてストリームを閉じ，-1 を返す
+        /// </summary>
+        private static int EndReadOrClose(ASyncReadResult arr, IAsyncResult ar)
+        {
+            try
+            {
+                return arr.stream.EndRead(ar);
+            }
+            catch (Exception e)
+            {
+                SBCommon.SystemLog.WriteLine(e);
+                arr.stream.Close();
+                return -1;
+            }
+        }
+
+        /// <summary>
         /// レスポンス読み込み完了時に呼び出されるコールバック
         /// </summary>
         /// <param name="ar"></param>
@@ -171,7 +188,24 @@ namespace sekaibrowser
             //非同期ペイロードを引っ張り出す
             ASyncReadResult arr = (ASyncReadResult)ar.AsyncState;
             //データ読み込み
-            int readSize = arr.stream.EndRead(ar);
+            int readSize = EndReadOrClose(arr, ar);
+            if (readSize < 0)
+            {
+                //受信中に切断された: 応答が無かった時と同じくリトライ
+                if (arr.retryCount >= 3)
+                {
+                    LoadServerList();
+                }
+                else if (arr.savefilename == Config.ServerlistPath)
+                {
+                    ReadServerList(arr.retryCount);
+                }
+                else
+                {
+                    ReadPubKey(arr.retryCount);
+                }
+                return;
+            }
 
 
             //受信したデータを蓄積する
@@ -254,8 +288,7 @@ namespace sekaibrowser
 
                                 ds.AddAccessRule(
                                    new FileSystemAccessRule(
-                                       new SecurityIdentifier(
-                                       WellKnownSidType.WorldSid, null),
+                                       WindowsIdentity.GetCurrent().User,
                                        FileSystemRights.FullControl,
                                        InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                        PropagationFlags.NoPropagateInherit,
@@ -392,7 +425,12 @@ namespace sekaibrowser
             //非同期ペイロードを引っ張り出す
             ASyncReadResult arr = (ASyncReadResult)ar.AsyncState;
             //データ読み込み
-            int readSize = arr.stream.EndRead(ar);
+            int readSize = EndReadOrClose(arr, ar);
+            if (readSize < 0)
+            {
+                //受信中に切断された: 応答が無かった時と同じく更新確認をやめる
+                return;
+            }
 
 
             //受信したデータを蓄積する
@@ -753,8 +791,8 @@ namespace sekaibrowser
                 string str_auth = Convert.ToBase64String
                    (
                        Encoding.UTF8.GetBytes(
-                       UserDataHolder.Data.RADUSER + ":"
-                       + Util.pwddec(UserDataHolder.Data.RADPASS))
+                       Environment.GetEnvironmentVariable("RADUSER") + ":"
+                       + Environment.GetEnvironmentVariable("RADPASS"))
                    );
                 //ベーシック認証のためのHTTPリクエスト
                 string request = "GET http://localhost HTTP/1.1\r\n"
