@@ -34,11 +34,12 @@ namespace sekaibrowser
 				return defaultval;
 			}
 			XmlNode node = _rootNode.SelectSingleNode("./const[@name='" + key + "']");
-			if (node == null || node.Attributes.GetNamedItem("value") == null)
+			XmlNode value = node == null ? null : node.Attributes.GetNamedItem("value");
+			if (value == null)
 			{
 				return defaultval;
 			}
-			return node.Attributes.GetNamedItem("value").InnerText;
+			return value.InnerText;
 		}
 
 		public static string update_url
