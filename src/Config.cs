@@ -46,7 +46,6 @@ namespace sekaibrowser
 		{
 			get
 			{
-				var userName = Environment.MachineName;
 				return AppConfigPath + "\\config.xml";
 			}
 		}
@@ -55,7 +54,6 @@ namespace sekaibrowser
 		{
 			get
 			{
-				var userName = Environment.MachineName;
 				return AppConfigPath + "\\update.xml";
 			}
 		}
@@ -64,7 +62,6 @@ namespace sekaibrowser
 		{
 			get
 			{
-				var userName = Environment.MachineName;
 				return AppConfigPath + "\\serverlist.xml";
 			}
 		}
@@ -73,7 +70,6 @@ namespace sekaibrowser
 		{
 			get
 			{
-				var userName = Environment.MachineName;
 				return AppConfigPath + "\\id_rsa";
 			}
 		}
@@ -82,7 +78,6 @@ namespace sekaibrowser
 		{
 			get
 			{
-				var userName = Environment.MachineName;
 				return AppConfigPath + "\\config.txt";
 			}
 		}
@@ -121,7 +116,6 @@ namespace sekaibrowser
 		{
 			get
 			{
-				var userName = Environment.MachineName;
 				return AppConfigPath + "\\const.xml";
 			}
 		}
