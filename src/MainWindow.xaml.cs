@@ -219,9 +219,8 @@ namespace sekaibrowser
             }
             else
             {
-                //HTMLを文字列に変換
+                //受信したデータを取り出す
                 byte[] newdata = arr.requestData.ToArray();
-                string body = System.Text.Encoding.UTF8.GetString(newdata); //確認した限りgzipencoding new221 UTF-8 はBOM無
 
                 //リソースを解放
                 arr.stream.Close();
@@ -444,9 +443,8 @@ namespace sekaibrowser
             }
             else
             {
-                //HTMLを文字列に変換
+                //受信したデータを取り出す
                 byte[] newdata = arr.requestData.ToArray();
-                string body = System.Text.Encoding.UTF8.GetString(newdata); //確認した限りgzipencoding new221 UTF-8 はBOM無
 
                 //リソースを解放
                 arr.stream.Close();
@@ -1206,15 +1204,13 @@ namespace sekaibrowser
            
 
 
-            SaveCheck.IsChecked = UserDataHolder.Data.SAVEINFO == 1 ? true : false;
-            useProxy.IsChecked = UserDataHolder.Data.USEPROXY == 1 ? true : false;
+            SaveCheck.IsChecked = UserDataHolder.Data.SAVEINFO == 1;
+            useProxy.IsChecked = UserDataHolder.Data.USEPROXY == 1;
 
             _placeHolderText = "　ユーザー名";
             setPlaceholder(RADUSERBOX);
             _placeHolderTextPasswd = "　パスワード";
             setPlaceholderPasswd(RADPASSBOX);
-
-            var str = Config.BrowserPath;
 
         }
 
@@ -1466,7 +1462,6 @@ namespace sekaibrowser
                 int servercount = srvlist.Count;
 
                 DateTime now = DateTime.Now;
-                int idx = now.GetHashCode();
 
                 //ランダム生成のシードを与えてあげて
                 Random rnd = new Random(now.GetHashCode());
@@ -1587,8 +1582,8 @@ namespace sekaibrowser
                         UserDataHolder.Data.RADUSER = "";
                         UserDataHolder.Data.RADPASS = "";
                     }
-                    UserDataHolder.Data.SAVEINFO = this.SaveCheck.IsChecked == true ? (int)1 : (int)0;
-                    UserDataHolder.Data.USEPROXY = this.useProxy.IsChecked == true ? (int)1 : (int)0;
+                    UserDataHolder.Data.SAVEINFO = this.SaveCheck.IsChecked == true ? 1 : 0;
+                    UserDataHolder.Data.USEPROXY = this.useProxy.IsChecked == true ? 1 : 0;
                     UserDataHolder.SaveData();
                 }
                 else
@@ -1922,8 +1917,8 @@ namespace sekaibrowser
                     UserDataHolder.Data.RADUSER = "";
                     UserDataHolder.Data.RADPASS = "";
                 }
-                UserDataHolder.Data.SAVEINFO = SaveCheck.IsChecked == true ? (int)1 : (int)0;
-                UserDataHolder.Data.USEPROXY = this.useProxy.IsChecked == true ? (int)1 : (int)0;
+                UserDataHolder.Data.SAVEINFO = SaveCheck.IsChecked == true ? 1 : 0;
+                UserDataHolder.Data.USEPROXY = this.useProxy.IsChecked == true ? 1 : 0;
                 UserDataHolder.SaveData();
             }catch (Exception exc) { SBCommon.SystemLog.WriteLine(exc); }
         }
