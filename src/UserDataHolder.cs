@@ -40,24 +40,24 @@ namespace sekaibrowser
 				try
 				{
 					_XMLDomDocument.Load(Config.ConfigDatPath);
-					XmlNode xmlNode = _XMLDomDocument.SelectSingleNode("/configuration/userSettings/sekaiburowser.Properties.Settings");
-					XmlNode xmlNode2 = xmlNode.SelectSingleNode("./setting[@name='USEPROXY']");
-					if (xmlNode2 == null)
+					XmlNode settingsNode = _XMLDomDocument.SelectSingleNode("/configuration/userSettings/sekaiburowser.Properties.Settings");
+					XmlNode useProxyNode = settingsNode.SelectSingleNode("./setting[@name='USEPROXY']");
+					if (useProxyNode == null)
 					{
-						XmlElement xmlElement = _XMLDomDocument.CreateElement("setting");
-						XmlElement xmlElement2 = _XMLDomDocument.CreateElement("value");
-						xmlElement2.InnerText = "0";
-						xmlElement.AppendChild(xmlElement2);
-						XmlAttribute xmlAttribute = _XMLDomDocument.CreateAttribute("name");
-						xmlAttribute.Value = "USEPROXY";
-						xmlElement.Attributes.Append(xmlAttribute);
-						XmlAttribute xmlAttribute2 = _XMLDomDocument.CreateAttribute("serializeAs");
-						xmlAttribute2.Value = "String";
-						xmlElement.Attributes.Append(xmlAttribute2);
-						xmlNode.AppendChild(xmlElement);
+						XmlElement settingElement = _XMLDomDocument.CreateElement("setting");
+						XmlElement valueElement = _XMLDomDocument.CreateElement("value");
+						valueElement.InnerText = "0";
+						settingElement.AppendChild(valueElement);
+						XmlAttribute nameAttribute = _XMLDomDocument.CreateAttribute("name");
+						nameAttribute.Value = "USEPROXY";
+						settingElement.Attributes.Append(nameAttribute);
+						XmlAttribute serializeAsAttribute = _XMLDomDocument.CreateAttribute("serializeAs");
+						serializeAsAttribute.Value = "String";
+						settingElement.Attributes.Append(serializeAsAttribute);
+						settingsNode.AppendChild(settingElement);
 						_XMLDomDocument.Save(Config.ConfigDatPath);
 					}
-					_data = new UserSettings(xmlNode);
+					_data = new UserSettings(settingsNode);
 				}
 				catch (Exception ex)
 				{
@@ -77,16 +77,14 @@ namespace sekaibrowser
 
 		public static bool RecoveryConfigFile()
 		{
-			bool result = false;
 			try
 			{
 				System.IO.File.Copy(Config.ConfigDatPath + ".tmp", Config.ConfigDatPath, overwrite: true);
-				result = true;
-				return result;
+				return true;
 			}
 			catch
 			{
-				return result;
+				return false;
 			}
 		}
 
