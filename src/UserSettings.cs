@@ -16,21 +16,19 @@ namespace sekaibrowser
 
 		private int igetval(string key, int defaultVal = 0)
 		{
-			int result;
 			try
 			{
-				result = int.Parse(getval(key));
+				return int.Parse(getval(key));
 			}
 			catch
 			{
-				result = defaultVal;
+				return defaultVal;
 			}
-			return result;
 		}
 
 		private string getval(string key)
 		{
-			return ((XmlElement)_rootNode.SelectSingleNode("./setting[@name='" + key + "']")).SelectSingleNode("./value").InnerText;
+			return _rootNode.SelectSingleNode("./setting[@name='" + key + "']").SelectSingleNode("./value").InnerText;
 		}
 
 		private void setval(string key, int value)
@@ -40,7 +38,7 @@ namespace sekaibrowser
 
 		private void setval(string key, string value)
 		{
-			((XmlElement)_rootNode.SelectSingleNode("./setting[@name='" + key + "']")).SelectSingleNode("./value").InnerText = value;
+			_rootNode.SelectSingleNode("./setting[@name='" + key + "']").SelectSingleNode("./value").InnerText = value;
 		}
 
 		public string RADUSER
