@@ -39,7 +39,7 @@ namespace sekaibrowser
         {
             public WebRequest webreq; //リクエスト
             public byte[] bufferData; //データ読み込みたいときつかう一時領域
-            public System.IO.MemoryStream requestData; //情報を一時的に格納する
+            public System.IO.MemoryStream responseData; //情報を一時的に格納する
             public System.IO.Stream stream; //ストリーム
             public string savefilename; //ファイルへの保存
             public int retryCount;
@@ -133,7 +133,7 @@ namespace sekaibrowser
                 //レスポンスから出力ストリームを得る 
                 arr.stream = res.GetResponseStream();
                 //変数初期化
-                arr.requestData = new System.IO.MemoryStream();
+                arr.responseData = new System.IO.MemoryStream();
                 arr.bufferData = new byte[1024];
                 //読み込み完了したらおこしてねと頼んでから制御を返す
                 arr.stream.BeginRead(arr.bufferData, 0, arr.bufferData.Length, new AsyncCallback(ReadCallback), arr);
@@ -212,19 +212,19 @@ namespace sekaibrowser
             if (readSize > 0)
             {
                 //取得データを書く
-                arr.requestData.Write(arr.bufferData, 0, readSize);
-                Console.WriteLine("{0}バイト 読み込み完了", arr.requestData.Length);
+                arr.responseData.Write(arr.bufferData, 0, readSize);
+                Console.WriteLine("{0}バイト 読み込み完了", arr.responseData.Length);
                 //非同期に再取得
                 arr.stream.BeginRead(arr.bufferData, 0, arr.bufferData.Length, new AsyncCallback(ReadCallback), arr);
             }
             else
             {
                 //受信したデータを取り出す
-                byte[] newdata = arr.requestData.ToArray();
+                byte[] newdata = arr.responseData.ToArray();
 
                 //リソースを解放
                 arr.stream.Close();
-                arr.requestData.Close();
+                arr.responseData.Close();
 
                 //ファイルに保存する
                 string tempname = arr.savefilename + ".tmp";
@@ -407,7 +407,7 @@ namespace sekaibrowser
                 //レスポンスから出力ストリームを得る 
                 arr.stream = res.GetResponseStream();
                 //変数初期化
-                arr.requestData = new System.IO.MemoryStream();
+                arr.responseData = new System.IO.MemoryStream();
                 arr.bufferData = new byte[1024];
                 //読み込み完了したらおこしてねと頼んでから制御を返す
                 arr.stream.BeginRead(arr.bufferData, 0, arr.bufferData.Length, new AsyncCallback(ReadUpdateFinished), arr);
@@ -436,19 +436,19 @@ namespace sekaibrowser
             if (readSize > 0)
             {
                 //取得データを書く
-                arr.requestData.Write(arr.bufferData, 0, readSize);
-                Console.WriteLine("{0}バイト 読み込み完了", arr.requestData.Length);
+                arr.responseData.Write(arr.bufferData, 0, readSize);
+                Console.WriteLine("{0}バイト 読み込み完了", arr.responseData.Length);
                 //非同期に再取得
                 arr.stream.BeginRead(arr.bufferData, 0, arr.bufferData.Length, new AsyncCallback(ReadUpdateFinished), arr);
             }
             else
             {
                 //受信したデータを取り出す
-                byte[] newdata = arr.requestData.ToArray();
+                byte[] newdata = arr.responseData.ToArray();
 
                 //リソースを解放
                 arr.stream.Close();
-                arr.requestData.Close();
+                arr.responseData.Close();
 
                 if (!System.IO.Directory.Exists(Config.AppConfigPath))
                 {
@@ -494,8 +494,8 @@ namespace sekaibrowser
             //アップデートファイルの存在確認
             doc.Load(Config.UpdateXmlPath);
             //アップデートファイルに記されたバージョンを見る
-            var settingnode_Root = doc.SelectSingleNode("/Update/Windows");
-            var latestver = settingnode_Root.Attributes.GetNamedItem("LatestVersion").Value;
+            var windowsNode = doc.SelectSingleNode("/Update/Windows");
+            var latestver = windowsNode.Attributes.GetNamedItem("LatestVersion").Value;
             var updateVersion = new System.Version(latestver);
             //それと現在のバージョンを比較する=> 不正なアップデートパラメータからの起動を禁止する
             if (App.GetVersion() < updateVersion)
@@ -531,7 +531,7 @@ namespace sekaibrowser
                 }            
             }
             //ダウンロードURLを保持しておく
-            UpdateUri.downloadurl = settingnode_Root.SelectSingleNode("./Download").Attributes.GetNamedItem("url").Value;
+            UpdateUri.downloadurl = windowsNode.SelectSingleNode("./Download").Attributes.GetNamedItem("url").Value;
 
             }
             catch (Exception) {
@@ -812,11 +812,11 @@ namespace sekaibrowser
                 networkStream.Flush();
 
                 //応答を受け取る
-                byte[] data2 = new byte[1024]; //バッファ
-                networkStream.Read(data2, 0, data2.Length);
+                byte[] responseBuffer = new byte[1024]; //バッファ
+                networkStream.Read(responseBuffer, 0, responseBuffer.Length);
 
                 //文字列に変換
-                string str_pong = Encoding.ASCII.GetString(data2);
+                string str_pong = Encoding.ASCII.GetString(responseBuffer);
 
                 //ソケットを閉じて
                 client.Close();
@@ -865,9 +865,9 @@ namespace sekaibrowser
 
         #endregion
 
-        System.Windows.Media.Brush forcousbrs = new SolidColorBrush(Color.FromArgb(255, 16, 71, 133));
+        System.Windows.Media.Brush _focusBrush = new SolidColorBrush(Color.FromArgb(255, 16, 71, 133));
 
-        System.Windows.Media.Brush _defaultMb = new SolidColorBrush(Color.FromArgb(255, 19, 86, 163));
+        System.Windows.Media.Brush _defaultBrush = new SolidColorBrush(Color.FromArgb(255, 19, 86, 163));
         
         /// <summary>
         /// メインウィンドウのコンストラクタ
@@ -1466,12 +1466,12 @@ namespace sekaibrowser
                 //ランダム生成のシードを与えてあげて
                 Random rnd = new Random(now.GetHashCode());
                 //最大 - 最小で乱数を作る
-                var randednum = rnd.Next(0, servercount);
+                var randomIndex = rnd.Next(0, servercount);
                 
 
                 try
                 {
-                    XmlNode choosen = srvlist[randednum];
+                    XmlNode choosen = srvlist[randomIndex];
 
                     UserDataHolder.Data.SSHOST = choosen.Attributes.GetNamedItem("host").Value;
                     UserDataHolder.Data.SSPORT = int.Parse(choosen.Attributes.GetNamedItem("port").Value);
@@ -1719,14 +1719,14 @@ namespace sekaibrowser
         private void SettingsPanel_MouseEnter(object sender, MouseEventArgs e)
         {
              
-                SettingsPanel.Background = forcousbrs;
+                SettingsPanel.Background = _focusBrush;
             
         }
 
         private void SettingsPanel_MouseLeave(object sender, MouseEventArgs e)
         {
             
-                SettingsPanel.Background = _defaultMb;
+                SettingsPanel.Background = _defaultBrush;
             
         }
 
