@@ -607,7 +607,7 @@ namespace sekaibrowser
                         System.Windows.MessageBox.Show("既に起動中です。", "セカイブラウザ",
                                               System.Windows.MessageBoxButton.OK);
                     }
-                    //이미 구동중이면 앞으로 가져옴...
+                    //既に起動中なら前面に出す
                     Win32API.ShowWindow(this._browserProc.MainWindowHandle, 10); //10 is SW_SHOWDEFAULT
                     Win32API.SetForegroundWindow(this._browserProc.MainWindowHandle);
                 }
